@@ -1,0 +1,5 @@
+namespace Common.Lib.Infrastructure.ActionsResults;
+
+public class ActionInfo
+{
+}

@@ -1,0 +1,5 @@
+namespace Common.Lib.Infrastructure.Log;
+
+public class OperationInfo
+{
+}

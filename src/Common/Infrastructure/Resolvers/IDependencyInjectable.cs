@@ -1,0 +1,6 @@
+namespace Common.Lib.Infrastructure.Resolvers;
+
+public interface IDependencyInjectable
+{
+    IDependencyContainer DepCon { get; set; }
+}
