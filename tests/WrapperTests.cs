@@ -26,6 +26,7 @@ public class WrapperTests
         var added = wrapper.Add(new Item() { Name = "apple", Stock = 3 });
         await wrapper.UpdateAsync(new Item() { Id = added.Id, Name = "apple", Stock = 7 });
         Assert.Equal(7, NewWrapper().Find(added.Id).Stock);
+        Assert.False((await wrapper.UpdateAsync(new Item() { Name = "missing" })).IsSuccess);
     }
 
     [Fact]
@@ -61,7 +62,9 @@ public class WrapperTests
     {
         using var context = _depCon.ResolveAndConstruct<CommonEfDbContext>();
         Assert.Same(context.ResolveDbSet<Item>(), context.ResolveDbSet(typeof(Item).FullName!));
-        await new SingleDbSetEFWrapper<Item>(context.ResolveDbSet<Item>()).AddAsync(new Item() { Name = "plum" });
+        var unit = new SingleDbSetEFWrapper<Item>(context.ResolveDbSet<Item>());
+        await unit.AddAsync(new Item() { Name = "plum" });
+        unit.Dispose();
         var reader = NewWrapper();
         Assert.Empty(await reader.ToListAsync());
         context.SaveChanges();

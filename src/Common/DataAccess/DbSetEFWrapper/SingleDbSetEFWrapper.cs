@@ -78,6 +78,8 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
         if(entity.ParentEntity != null)
             entity.ParentEntity = null;
         var efEntity = await DbSet.FindAsync(entity.Id);
+        if (efEntity == null)
+            return new QueryResult<T>() { IsSuccess = false };
         entity.ParentEntity = efEntity;
         var entityAsChanges = entity.GetChanges();
         efEntity.ApplyChanges(entityAsChanges.Changes);
@@ -185,7 +187,7 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
 
     public void Dispose()
     {
-        DbSetProvider.Dispose();
+        DbSetProvider?.Dispose();
     }
     public async Task<QueryResult<T>> FindAsync(Guid id, ActionInfo? actionInfo = null, OperationInfo? trace = null)
     {
