@@ -38,8 +38,8 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
         DbSet = dbSet;
     }
 
-    IEnumerator IEnumerable.GetEnumerator() => DbSet.OfType<T>().AsQueryable().GetEnumerator();
-    public IEnumerator<T> GetEnumerator() => DbSet.OfType<T>().AsQueryable().GetEnumerator();
+    IEnumerator IEnumerable.GetEnumerator() => DbSet.AsQueryable().GetEnumerator();
+    public IEnumerator<T> GetEnumerator() => DbSet.AsQueryable().GetEnumerator();
 
     public T Add(T entity)
     {
