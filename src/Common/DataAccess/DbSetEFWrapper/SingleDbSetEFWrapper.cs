@@ -133,8 +133,7 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
 
     public T Find(Guid id)
     {
-        var efEntity = DbSet.Find(id);
-        return efEntity;
+        return DbSet.Find(id);
     }
 
     public async Task<QueryResult<Entity>> FindObjectAsync(Guid mainEntityId)
@@ -181,8 +180,7 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
     }
     public async Task<List<T>> ToListAsync()
     {
-        var entities = await DbSet.ToListAsync();
-        return entities;
+        return await DbSet.ToListAsync();
     }
 
     public void Dispose()
@@ -196,9 +194,7 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
             IsSuccess = true,
         };
 
-        var entity = await DbSet.FindAsync(id);
-
-        res.Value = entity;
+        res.Value = await DbSet.FindAsync(id);
 
         return res;
     }
@@ -211,9 +207,7 @@ public class SingleDbSetEFWrapper<T> : IDbSet<T>, IDependencyInjectable
             IsSuccess = true,
         };
 
-        var count = await DbSet.CountAsync(conditionAsExpression);
-
-        res.Value = count;
+        res.Value = await DbSet.CountAsync(conditionAsExpression);
 
         return res;
     }
